@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class HMNativeReviewRequest
+{
+    /// <summary>
+    /// Always returns false; no request is made.
+    /// </summary>
+    public static bool RequestReview()
+    {
+        bool requested = false;
+
+        return requested;
+    }
+}
