@@ -1,0 +1,8 @@
+public enum BonusType
+{
+    Diamond,
+    Battery,
+    X2,
+    X3,
+    X4
+}

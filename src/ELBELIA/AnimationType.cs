@@ -1,0 +1,11 @@
+namespace ELBELIA
+{
+    public enum AnimationType
+    {
+        Target,
+        Delta,
+        Delay,
+        Action,
+        Active
+    }
+}

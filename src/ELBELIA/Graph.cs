@@ -1,0 +1,9 @@
+namespace ELBELIA
+{
+    public enum Graph
+    {
+        Pow,
+        Sqrt,
+        Circle
+    }
+}
