@@ -1,0 +1,6 @@
+// Stand-in for the Taptic haptics plug-in's impact strengths.
+public enum TapticImpact {
+    Light,
+    Medium,
+    Heavy
+}

@@ -1,0 +1,18 @@
+// Stand-in for Unity's inspector attributes: SerializeField marks a private field that Instantiate copies;
+// Header and HideInInspector only label fields.
+using System;
+
+namespace UnityEngine {
+    public sealed class SerializeField : Attribute {
+    }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class HeaderAttribute : Attribute {
+        public readonly string header;
+
+        public HeaderAttribute(string header) { this.header = header; }
+    }
+
+    public sealed class HideInInspector : Attribute {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Unity IAP's IStoreController: the products and purchases of the store.
+namespace UnityEngine.Purchasing {
+    public interface IStoreController {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void ConfirmPendingPurchase(Product product);
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for Unity IAP's IStoreExtension: a store-specific extension.
+namespace UnityEngine.Purchasing {
+    public interface IStoreExtension {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Unity IAP's ProductType.
+namespace UnityEngine.Purchasing {
+    public enum ProductType {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+}
