@@ -64,13 +64,14 @@ public class BulletController : MonoBehaviour
 
     private void Update()
     {
-        // Bounces off the screen's sides when moving outward; gone once below the bottom.
+        // Bounces off the screen's sides when moving outward; gone once below the bottom, or above
+        // the top with no gravity to bring it back (a pistol shot).
         Vector3 viewport = Camera.main.WorldToViewportPoint(transform.position);
         if (viewport.x < 0f && _body.velocity.x < 0f || viewport.x > 1f && _body.velocity.x > 0f) {
             _body.velocity = new Vector2(-_body.velocity.x, _body.velocity.y);
             GameController.Instance.PlayGameEffect(GameEffect.BulletBounceScreen);
         }
-        if (viewport.y < 0f)
+        if (viewport.y < 0f || viewport.y > 1f && _body.gravityScale == 0f)
             Destroy(gameObject);
     }
 

@@ -47,6 +47,9 @@ public abstract class GameTest : IDisposable
         }
         Analytics.events.Clear();
         StoreCatalog.Clear();
+        StoreCatalog.answerDelay = 0.3f;
+        UnityEngine.Advertisements.Advertisement.fill = true;
+        UnityEngine.Advertisements.Advertisement.videoLength = 5f;
     }
 
     protected void Run(params string[] lines)

@@ -1,11 +1,12 @@
-// Stand-in for Unity's Random: one System.Random behind it; setting `seed` restarts the sequence.
+// Stand-in for Unity's Random: one System.Random behind it; setting `seed` restarts the sequence, and
+// reading it reseeds from the sequence, so setting the read value back later resumes from there.
 namespace UnityEngine {
     public static class Random {
         static int _seed = System.Environment.TickCount;
         static System.Random _rng = new System.Random(_seed);
 
         public static int seed {
-            get => _seed;
+            get { seed = _rng.Next(); return _seed; }
             set { _seed = value; _rng = new System.Random(value); }
         }
 
