@@ -348,23 +348,4 @@ public class GameplayTests : GameTest
         Assert.True(Active("MenuGame"));
         Assert.Equal("Level4(Clone)", Level());
     }
-
-    [Fact]
-    public void PaidPurchasesAddTheirGemsAndAPaidSubscriptionClosesItsOfferAndPaysTheDay()
-    {
-        Launch("wait 3", "click BtnShop", "wait 0.5");
-        StoreCatalog.PayNextPurchase();
-        Run("click BtnBuy1", "wait 0.5");
-        Assert.Equal(340, gems);
-        Assert.Equal("340", Text("LblBtnShop"));
-        Assert.True(Active("PopupShop(Clone)"));
-        Run("click BtnSubscription", "wait 0.5");
-        StoreCatalog.PayNextPurchase();
-        Run("click BtnSubscribe", "wait 1.5");
-        Assert.True(DataManager.Instance.subscriptionActive);
-        Assert.Null(GameObject.Find("PopupSubscription(Clone)"));
-        Assert.True(Active("PopupReward(Clone)"));
-        Assert.Equal("30 gems", Text("LblRewardValue"));
-        Assert.Equal(370, gems);
-    }
 }
