@@ -95,10 +95,11 @@ public class BulletController : MonoBehaviour
             GameController.Instance.AddSparklesEffect(contact.point);
         }
         // A shuriken cuts through lamps; otherwise the bullet is reflected when moving into the
-        // surface.
+        // surface, losing a fifth of its speed across it, so a ball bouncing on an obstacle settles
+        // and falls away instead of bouncing for ever.
         float dot = Vector2.Dot(_body.velocity, contact.normal);
         if ((!lamp || type != BulletType.Shuriken) && dot < 0f)
-            _body.velocity -= 2f * dot * contact.normal;
+            _body.velocity -= 1.8f * dot * contact.normal;
         OnBulletCollided?.Invoke(contact.normal, false);
     }
 }

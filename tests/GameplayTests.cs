@@ -278,7 +278,7 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
-    public void ABallBouncesOffBothSidesOfTheScreenAndIsGoneBelowIt()
+    public void ABallBouncesOffTheScreenSidesAndObstaclesAndIsGoneBelowIt()
     {
         Play(3);
         Throw(600, 100);
@@ -292,6 +292,18 @@ public class GameplayTests : GameTest
         }
         Assert.InRange(least, -5f, -4.5f);
         Assert.InRange(most, 4.5f, 5f);
+        Assert.True(ball == null);
+
+        // Dropped onto an obstacle, a ball bounces back up, lower each time, and falls away.
+        ball = UnityEngine.Object.FindObjectsOfType<BulletController>().Single();
+        ball.transform.position = new Vector3(-2f, 5f, 0f);
+        ball.Throw(Vector3.down, 0f);
+        bool bounced = false;
+        for (int i = 0; i < 1800 && ball != null; i++) {
+            bounced |= ball.direction.y > 0f;
+            Session.Frame();
+        }
+        Assert.True(bounced);
         Assert.True(ball == null);
     }
 
