@@ -68,7 +68,7 @@ public class Session
         return true;
     }
 
-    /// <summary>What the named object shows: active state, its own (else its first child's) text, sprite, fill, colour.</summary>
+    /// <summary>What the named object shows: active state, its own (else the first below it) text, sprite, fill, colour.</summary>
     public static string Show(string name)
     {
         GameObject go = SceneBuilder.Find(name);

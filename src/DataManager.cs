@@ -270,14 +270,11 @@ public class DataManager : HMSingleton<DataManager>
     /// <summary>
     /// The loading screen shows until the Purchaser answers through its events.
     /// </summary>
-    public bool BuyProduct(string productId)
+    public void BuyProduct(string productId)
     {
         StoreProcessing(true);
-        if (!HMSingleton<Purchaser>.Instance.BuyProduct(productId)) {
+        if (!HMSingleton<Purchaser>.Instance.BuyProduct(productId))
             StoreProcessing(false);
-            return false;
-        }
-        return true;
     }
 
     public void RestoreProducts()
@@ -298,8 +295,7 @@ public class DataManager : HMSingleton<DataManager>
 
     void ProcessReward()
     {
-        if (GameController.Instance != null)
-            GameController.Instance.ProcessRewardGems();
+        GameController.Instance.ProcessRewardGems();
     }
 
     void OnProductPurchased(Product product)

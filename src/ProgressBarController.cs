@@ -12,7 +12,6 @@ public class ProgressBarController : MonoBehaviour
     public bool autoCheckEnergy = true;
 
     public float fillAmount {
-        get { return _fillImage.fillAmount; }
         set { _fillImage.fillAmount = value; }
     }
 

@@ -17,7 +17,7 @@ public class SubscriptionController : PopupController
     private Text _lblPrice = null;
 
     /// <summary>
-    /// The one-button offer (shown at launch) shows only the subscribe button.
+    /// The one-button offer (shown at launch) has no "no, thanks" button.
     /// </summary>
     public bool isOneButtonOffer
     {

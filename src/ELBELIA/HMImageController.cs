@@ -32,7 +32,7 @@ namespace ELBELIA {
 				return null;
 			}
 			Vector2 size = controller.GetComponent<RectTransform>().sizeDelta;
-			Vector2 canvasSize = FindObjectOfType<Canvas>().GetComponent<RectTransform>().sizeDelta;
+			Vector2 canvasSize = ((RectTransform)controller.transform.parent).sizeDelta;
 			float sideX = (position % 2 == 0 ? -1f : 1f);
 			float sideY = (position < 2 ? 1f : -1f);
 			var target = new Vector2(sideX * ((canvasSize.x - size.x) / 2f - offset.x), sideY * ((canvasSize.y - size.y) / 2f - offset.y));
