@@ -5,7 +5,7 @@ using System;
 using System.Reflection;
 
 namespace UnityEngine {
-    public class AndroidJavaObject : IDisposable {
+    public class AndroidJavaObject {
         internal readonly Type _class;
         internal readonly object _instance;
 
@@ -27,8 +27,5 @@ namespace UnityEngine {
 
         static object Wrap(object value) =>
             value == null || value is string || value.GetType().IsPrimitive ? value : new AndroidJavaObject(value.GetType(), value);
-
-        public void Dispose() {
-        }
     }
 }

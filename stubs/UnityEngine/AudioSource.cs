@@ -1,7 +1,7 @@
 // Stand-in for Unity's AudioSource: keeps what it is told; plays nothing. A clip started with Play
 // counts as playing for its length of frame time (always when looping); PlayOneShot likewise.
 namespace UnityEngine {
-    public class AudioSource : Behaviour {
+    public class AudioSource : Component {
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
@@ -18,11 +18,6 @@ namespace UnityEngine {
         public void Play() {
             _playing = true;
             _playStart = Time.time;
-        }
-
-        public void Stop() {
-            _playing = false;
-            _oneShotEnd = float.MinValue;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) {

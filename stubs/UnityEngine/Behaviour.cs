@@ -1,15 +1,5 @@
-// Stand-in for Unity's Behaviour: a component that can be enabled and disabled (OnEnable/OnDisable).
+// Stand-in for Unity's Behaviour: the base of scripts; nothing here turns one off, so every one runs.
 namespace UnityEngine {
     public class Behaviour : Component {
-        internal bool _enabled = true;
-
-        public bool enabled {
-            get => _enabled;
-            set {
-                _enabled = value;
-                if (value && _awoken && gameObject.activeInHierarchy) Host.Enable(this);
-                if (!value) Host.Disable(this);
-            }
-        }
     }
 }

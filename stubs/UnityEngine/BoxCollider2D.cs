@@ -1,8 +1,6 @@
-// Stand-in for Unity's BoxCollider2D: a box of `size` around the offset.
+// Stand-in for Unity's BoxCollider2D: a unit box around the object's position (scaled with it).
 namespace UnityEngine {
     public class BoxCollider2D : Collider2D {
-        public Vector2 size = Vector2.one;
-
-        protected override Rect localRect => new Rect(-size.x / 2f, -size.y / 2f, size.x, size.y);
+        protected override Rect localRect => new Rect(-0.5f, -0.5f, 1f, 1f);
     }
 }

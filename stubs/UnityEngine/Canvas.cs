@@ -1,5 +1,5 @@
 // Stand-in for Unity UI's Canvas: the root of a UI hierarchy; draws nothing.
 namespace UnityEngine {
-    public class Canvas : Behaviour {
+    public class Canvas : Component {
     }
 }

@@ -9,7 +9,7 @@ namespace UnityEngine {
             get {
                 Vector3 s = transform.lossyScale;
                 float d = 2f * radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
-                return new Bounds(transform.position + (Vector3)Vector2.Scale(offset, s), new Vector3(d, d, 0f));
+                return new Bounds(transform.position, new Vector3(d, d, 0f));
             }
         }
     }

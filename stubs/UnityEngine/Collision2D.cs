@@ -5,8 +5,5 @@ namespace UnityEngine {
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => collider.gameObject;
         public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
-
-        public ContactPoint2D GetContact(int index) => contacts[index];
     }
 }

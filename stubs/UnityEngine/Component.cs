@@ -1,6 +1,4 @@
 // Stand-in for Unity's Component: something attached to a GameObject; lookups go to that object.
-using System;
-
 namespace UnityEngine {
     public class Component : Object {
         // Lifecycle state kept by Host: Awake sent, OnEnable sent (awaiting OnDisable), Start sent.
@@ -12,10 +10,6 @@ namespace UnityEngine {
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 }

@@ -6,11 +6,8 @@ namespace UnityEngine {
     public sealed class GameObject : Object {
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
-        internal bool _dontDestroy;
 
         public Transform transform { get; internal set; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components) {
             this.name = name;
@@ -72,11 +69,6 @@ namespace UnityEngine {
             return found.ToArray();
         }
 
-        public T GetComponentInChildren<T>() {
-            T[] found = GetComponentsInChildren<T>();
-            return found.Length > 0 ? found[0] : default(T);
-        }
-
         // Depth first from this object; without includeInactive only active objects are searched.
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
             List<T> found = new List<T>();
@@ -105,16 +97,7 @@ namespace UnityEngine {
             foreach (Component c in _components.ToArray()) Host.Send(c, methodName, value);
         }
 
-        // Active objects only; "a/b" finds the child b of an object named a.
-        public static GameObject Find(string name) {
-            string[] path = name.Split('/');
-            foreach (GameObject go in Host.objects) {
-                if (go.name != path[0] || !go.activeInHierarchy) continue;
-                Transform t = go.transform;
-                for (int i = 1; i < path.Length && t != null; i++) t = t.Find(path[i]);
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-            }
-            return null;
-        }
+        // The first active object of that name.
+        public static GameObject Find(string name) => Host.objects.Find(go => go.name == name && go.activeInHierarchy);
     }
 }

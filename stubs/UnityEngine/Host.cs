@@ -72,16 +72,7 @@ namespace UnityEngine {
             Input._keysDown.Add(key);
         }
 
-        // Destroys at once every object not kept by DontDestroyOnLoad, as loading a new scene does.
-        public static void Clear() {
-            foreach (GameObject go in objects.ToArray()) {
-                if (go.transform._parent == null && !go._dontDestroy) DestroyNow(go);
-            }
-            destroyQueue.RemoveAll(o => !o);
-            invokes.RemoveAll(i => !i.target);
-        }
-
-        // Destroys every object, kept ones too, as quitting the player does.
+        // Destroys every object, as quitting the player does.
         public static void Quit() {
             foreach (GameObject go in objects.ToArray()) {
                 if (go.transform._parent == null) DestroyNow(go);
@@ -96,21 +87,20 @@ namespace UnityEngine {
             PlayerPrefs.Load();
         }
 
-        static bool Runs(Component c) =>
-            !c._destroyed && (!(c is Behaviour b) || b._enabled) && c.gameObject.activeInHierarchy;
+        static bool Runs(Component c) => !c._destroyed && c.gameObject.activeInHierarchy;
 
         static void Start(Component c) {
             c._started = true;
             Send(c, "Start");
         }
 
-        // Awake once, then OnEnable when enabled; Start follows in the next Frame.
+        // Awake once, then OnEnable; Start follows in the next Frame.
         internal static void Awaken(Component c) {
             if (!c._awoken) {
                 c._awoken = true;
                 Send(c, "Awake");
             }
-            if ((!(c is Behaviour b) || b._enabled) && !c._destroyed && c.gameObject.activeInHierarchy) Enable(c);
+            if (Runs(c)) Enable(c);
         }
 
         internal static void Enable(Component c) {

@@ -1,7 +1,6 @@
 // Stand-in for Unity's KeyCode: the keys the scripts read (Escape is Android's back key), Unity's values.
 namespace UnityEngine {
     public enum KeyCode {
-        None = 0,
         Escape = 27
     }
 }

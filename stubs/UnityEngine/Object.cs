@@ -13,8 +13,6 @@ namespace UnityEngine {
 
         public virtual string name { get => _name; set => _name = value; }
 
-        public override string ToString() => name + " (" + GetType().FullName + ")";
-
         public static implicit operator bool(Object o) => (object)o != null && !o._destroyed;
 
         public static bool operator ==(Object a, Object b) {
@@ -29,9 +27,8 @@ namespace UnityEngine {
             if (obj) Host.destroyQueue.Add(obj);
         }
 
+        // There is one scene, never unloaded: nothing to keep.
         public static void DontDestroyOnLoad(Object target) {
-            GameObject go = target as GameObject ?? ((Component)target).gameObject;
-            go._dontDestroy = true;
         }
 
         public static Object FindObjectOfType(Type type) {
@@ -58,34 +55,11 @@ namespace UnityEngine {
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation);
+        // The clone keeps the original's local position, rotation and scale under the new parent.
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
+
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
-
-        // Without a parent the clone keeps the original's world position and rotation.
-        public static Object Instantiate(Object original) => Instantiate(original, null, true);
-
-        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
-            Transform src = Root(original).transform;
-            return Clone(original, parent, t => {
-                if (!instantiateInWorldSpace) return;
-                t.position = src.position;
-                t.eulerAngles = src.eulerAngles;
-            });
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Instantiate(original, position, rotation, null);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Clone(original, parent, t => { t.position = position; t.rotation = rotation; });
+            (T)Clone(original, parent, t => { t.position = position; t.rotation = rotation; });
 
         static GameObject Root(Object original) => original as GameObject ?? ((Component)original).gameObject;
 
@@ -96,7 +70,7 @@ namespace UnityEngine {
             GameObject copy = CopyObjects(src, map, null);
             copy.name = src.name + "(Clone)";
             copy.transform.SetParent(parent, false);
-            place(copy.transform);
+            place?.Invoke(copy.transform);
             foreach (KeyValuePair<Object, Object> pair in map) {
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, c.GetType(), map);
             }
@@ -120,7 +94,6 @@ namespace UnityEngine {
                 } else {
                     copy = go.AddComponent(c.GetType());
                 }
-                if (c is Behaviour b) ((Behaviour)copy)._enabled = b._enabled;
                 map[c] = copy;
             }
             foreach (Transform child in src.transform._children) CopyObjects(child.gameObject, map, go.transform);
@@ -130,7 +103,7 @@ namespace UnityEngine {
 
         // Unity serializes a script's public or [SerializeField] fields; an engine component keeps all its state.
         static void CopyFields(object src, object dst, Type type, Dictionary<Object, Object> map) {
-            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
+            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     if (f.IsDefined(typeof(NonSerializedAttribute))) continue;

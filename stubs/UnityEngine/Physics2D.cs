@@ -11,7 +11,7 @@ namespace UnityEngine {
         public static void Simulate(float step) {
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>()) {
                 if (!body.simulated) continue;
-                if (!body.isKinematic) body.velocity += gravity * body.gravityScale * step;
+                body.velocity += gravity * body.gravityScale * step;
                 body.transform.position += (Vector3)(body.velocity * step);
             }
 
@@ -20,7 +20,7 @@ namespace UnityEngine {
             var bodies = new List<Rigidbody2D>();
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>()) {
                 Rigidbody2D body = c.attachedRigidbody;
-                if (!c.enabled || body != null && !body.simulated) continue;
+                if (body != null && !body.simulated) continue;
                 colliders.Add(c);
                 bodies.Add(body);
             }
@@ -59,14 +59,10 @@ namespace UnityEngine {
                     : new Vector2(0f, a.center.y >= b.center.y ? 1f : -1f);
                 var point = new Vector2((Mathf.Max(a.min.x, b.min.x) + Mathf.Min(a.max.x, b.max.x)) / 2f,
                     (Mathf.Max(a.min.y, b.min.y) + Mathf.Min(a.max.y, b.max.y)) / 2f);
-                Vector2 va = bodies[i] != null ? bodies[i].velocity : Vector2.zero;
-                Vector2 vb = bodies[j] != null ? bodies[j].velocity : Vector2.zero;
                 Send(ca, "OnCollisionEnter2D", new Collision2D {
-                    collider = cb, relativeVelocity = vb - va,
-                    contacts = new[] { new ContactPoint2D { point = point, normal = normal } } });
+                    collider = cb, contacts = new[] { new ContactPoint2D { point = point, normal = normal } } });
                 Send(cb, "OnCollisionEnter2D", new Collision2D {
-                    collider = ca, relativeVelocity = va - vb,
-                    contacts = new[] { new ContactPoint2D { point = point, normal = Vector2.zero - normal } } }); // not -normal: no -0
+                    collider = ca, contacts = new[] { new ContactPoint2D { point = point, normal = Vector2.zero - normal } } }); // not -normal: no -0
             }
         }
 

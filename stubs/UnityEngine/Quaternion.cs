@@ -42,7 +42,6 @@ namespace UnityEngine {
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(double rad) {
@@ -67,6 +66,5 @@ namespace UnityEngine {
                 v.y + q.w * ty + (q.z * tx - q.x * tz),
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
-
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine {
     public class Rigidbody2D : Component {
         public Vector2 velocity;
         public float gravityScale = 1f;
-        public bool isKinematic;
         public bool simulated = true;
     }
 }

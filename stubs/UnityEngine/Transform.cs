@@ -30,7 +30,6 @@ namespace UnityEngine {
             set => localEulerAngles = _parent == null ? value : new Vector3(value.x, value.y, value.z - _parent.eulerAngles.z);
         }
 
-        public Quaternion localRotation { get => Quaternion.Euler(localEulerAngles); set => localEulerAngles = value.eulerAngles; }
         public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
 
         public Vector3 position {
@@ -39,9 +38,6 @@ namespace UnityEngine {
         }
 
         public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
-
-        public Vector3 right => Rotate(Vector3.right, eulerAngles.z);
-        public Vector3 up => Rotate(Vector3.up, eulerAngles.z);
 
         public Vector3 TransformPoint(Vector3 point) {
             Vector3 p = _localPosition + Rotate(Vector3.Scale(_localScale, point), _localEulerAngles.z);
@@ -94,16 +90,6 @@ namespace UnityEngine {
             if (_parent == null) return;
             _parent._children.Remove(this);
             _parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
-        }
-
-        // Direct children by name (inactive ones too); "a/b" goes down the path.
-        public Transform Find(string name) {
-            Transform t = this;
-            foreach (string part in name.Split('/')) {
-                t = t._children.Find(c => c.gameObject.name == part);
-                if (t == null) return null;
-            }
-            return t;
         }
 
         // Over a copy, so the loop may reparent or destroy children.

@@ -1,6 +1,5 @@
 // Stand-in for the Taptic haptics plug-in's impact strengths.
 public enum TapticImpact {
     Light,
-    Medium,
     Heavy
 }

@@ -13,10 +13,6 @@ namespace UnityEngine.Advertisements {
 
         public static bool isInitialized { get; private set; }
 
-        public static bool isShowing {
-            get { return _showing != null; }
-        }
-
         public static void Initialize(string gameId, bool testMode) {
             isInitialized = true;
         }

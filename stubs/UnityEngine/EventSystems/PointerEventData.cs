@@ -1,9 +1,6 @@
-// Stand-in for Unity's PointerEventData: where the pointer is and where it went down.
+// Stand-in for Unity's PointerEventData: what the pointer handlers receive; the scripts read nothing of it.
 namespace UnityEngine.EventSystems {
     public class PointerEventData {
-        public Vector2 position;
-        public Vector2 pressPosition;
-
         public PointerEventData(EventSystem eventSystem) { }
     }
 }

@@ -2,7 +2,6 @@
 namespace UnityEngine.Purchasing {
     public enum ProductType {
         Consumable,
-        NonConsumable,
         Subscription
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity IAP's PurchaseProcessingResult.
 namespace UnityEngine.Purchasing {
     public enum PurchaseProcessingResult {
-        Complete,
-        Pending
+        Complete
     }
 }

@@ -2,7 +2,6 @@
 namespace UnityEngine.Purchasing {
     public enum Result {
         True,
-        False,
-        Unsupported
+        False
     }
 }
