@@ -16,6 +16,7 @@ namespace UnityEngine {
             }
 
             public void Authenticate(Action<bool> callback) {
+                Debug.Log("Social: sign-in refused");
                 callback(false);
             }
         }
