@@ -64,14 +64,14 @@ public class BulletController : MonoBehaviour
 
     private void Update()
     {
-        // Bounces off the screen's sides when moving outward; gone once below the bottom, or above
-        // the top with no gravity to bring it back (a pistol shot).
+        // Bounces off the screen's sides when moving outward; once thrown, gone below the bottom, or
+        // above the top with no gravity to bring it back (a pistol shot).
         Vector3 viewport = Camera.main.WorldToViewportPoint(transform.position);
         if (viewport.x < 0f && _body.velocity.x < 0f || viewport.x > 1f && _body.velocity.x > 0f) {
             _body.velocity = new Vector2(-_body.velocity.x, _body.velocity.y);
             GameController.Instance.PlayGameEffect(GameEffect.BulletBounceScreen);
         }
-        if (viewport.y < 0f || viewport.y > 1f && _body.gravityScale == 0f)
+        if (_body.simulated && (viewport.y < 0f || viewport.y > 1f && _body.gravityScale == 0f))
             Destroy(gameObject);
     }
 
@@ -86,7 +86,8 @@ public class BulletController : MonoBehaviour
         if (type == BulletType.Bomb && speedFactor >= 0f) {
             GameController.Instance.PlayGameEffect(GameEffect.BombExplosion);
             GameController.Instance.CreateBullets(this, 8, 0);
-            OnBulletCollided?.Invoke(Vector2.zero, true);
+            if (OnBulletCollided != null)
+                OnBulletCollided(Vector2.zero, true);
             return;
         }
         bool lamp = collision.gameObject.GetComponent<LampController>() != null;
@@ -100,6 +101,7 @@ public class BulletController : MonoBehaviour
         float dot = Vector2.Dot(_body.velocity, contact.normal);
         if ((!lamp || type != BulletType.Shuriken) && dot < 0f)
             _body.velocity -= 1.8f * dot * contact.normal;
-        OnBulletCollided?.Invoke(contact.normal, false);
+        if (OnBulletCollided != null)
+            OnBulletCollided(contact.normal, false);
     }
 }

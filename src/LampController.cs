@@ -22,7 +22,8 @@ public class LampController : MonoBehaviour
         set {
             _state = value;
             GetComponent<SpriteRenderer>().sprite = _state == LampState.On ? _spriteOn : _spriteOff;
-            OnLampStateChanged?.Invoke(_state);
+            if (OnLampStateChanged != null)
+                OnLampStateChanged(_state);
         }
     }
 

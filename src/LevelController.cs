@@ -68,8 +68,10 @@ public class LevelController : MonoBehaviour
     private void SetReady(float progress, bool animated)
     {
         ready = true;
-        OnLightingPercentChanged?.Invoke(progress, animated);
-        OnEnergyPercentChanged?.Invoke(0f, animated);
+        if (OnLightingPercentChanged != null)
+            OnLightingPercentChanged(progress, animated);
+        if (OnEnergyPercentChanged != null)
+            OnEnergyPercentChanged(0f, animated);
     }
 
     private void OnLampStateChanged(LampController.LampState state)
@@ -81,7 +83,8 @@ public class LevelController : MonoBehaviour
             if (lamp.state == LampController.LampState.Broken)
                 broken++;
         }
-        OnEnergyPercentChanged?.Invoke((float)broken / _lampsOn, true);
+        if (OnEnergyPercentChanged != null)
+            OnEnergyPercentChanged((float)broken / _lampsOn, true);
         if (broken == _lamps.Length)
             GameController.Instance.PassLevel();
     }

@@ -19,6 +19,7 @@ public class SplashScreenController : MonoBehaviour
     private void Finish()
     {
         gameObject.SetActive(false);
-        OnFinished?.Invoke();
+        if (OnFinished != null)
+            OnFinished();
     }
 }

@@ -294,8 +294,15 @@ public class GameplayTests : GameTest
         Assert.InRange(most, 4.5f, 5f);
         Assert.True(ball == null);
 
+        // A ball held in goo pulled below the screen survives the pull and is thrown up-left.
+        Run("down 360 320", "move 430 0", "wait 0.5");
+        ball = Find("Goo").transform.GetChild(0).GetChild(0).GetComponent<BulletController>();
+        Assert.True(Camera.main.WorldToViewportPoint(ball.transform.position).y < 0f);
+        Run("up", "wait 0.2");
+        Assert.True(ball != null);
+        Assert.True(ball.direction.x < 0f && ball.direction.y > 0f);
+
         // Dropped onto an obstacle, a ball bounces back up, lower each time, and falls away.
-        ball = UnityEngine.Object.FindObjectsOfType<BulletController>().Single();
         ball.transform.position = new Vector3(-2f, 5f, 0f);
         ball.Throw(Vector3.down, 0f);
         bool bounced = false;

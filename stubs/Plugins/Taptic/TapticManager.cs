@@ -1,9 +1,7 @@
-// Stand-in for the Taptic haptics plug-in: the device vibrates; an impact is printed and remembered (stand-in: lastImpact).
+// Stand-in for the Taptic haptics plug-in: the device vibrates; an impact is printed.
 using UnityEngine;
 
 public static class TapticManager {
-    public static TapticImpact? lastImpact;
-
     public static bool IsSupport() {
         return true;
     }
@@ -13,7 +11,6 @@ public static class TapticManager {
     }
 
     public static void Impact(TapticImpact impact) {
-        lastImpact = impact;
         Debug.Log("Taptic: " + impact);
     }
 }
