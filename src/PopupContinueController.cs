@@ -87,6 +87,7 @@ public class PopupContinueController : PopupController
     }
 
     private void ClosePopup() {
+        _closed = true;
         // PopupWillClose is scheduled 0.1 s into the fade, before the popup object is destroyed.
         GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).
                                    FadeTo(0.0f, 0.2f).PerformAction(GameController.Instance.PopupWillClose, 0.1f).Destroy();
@@ -119,6 +120,8 @@ public class PopupContinueController : PopupController
 
     public void btnForGemsPressed()
     {
+        if (_closed)
+            return;
         // A failed deduction, presumably for lack of gems, opens the shop instead of continuing.
         if (DataManager.Instance.IncreaseGemsCountBy(-_gemsCost, true))
         {

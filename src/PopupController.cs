@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class PopupController : MonoBehaviour
 {
-    bool _closed = false;
+    protected bool _closed = false;
 
     private void Update()
     {

@@ -57,6 +57,7 @@ public class PopupFreeGemsController : PopupController
 
     public override void btnClosePressed()
     {
+        _closed = true;
         GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).
                                           FadeTo(0.0f, 0.2f).PerformAction(GameController.Instance.PopupWillClose, 0.1f).Destroy();
 
@@ -68,6 +69,8 @@ public class PopupFreeGemsController : PopupController
 
     public void btnFreePressed()
     {
+        if (_closed)
+            return;
         // Gems are added before AnimateGems, which derives its starting count by subtracting the
         // reward from the total.
         if (_free)

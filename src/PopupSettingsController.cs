@@ -117,7 +117,7 @@ public class PopupSettingsController : PopupController
     }
     public void btnTermsPressed()
     {
-        Application.OpenURL(RSettings.GetString("LinkPrivacy"));
+        Application.OpenURL(RSettings.GetString("LinkTerms"));
     }
 
     /// <summary>

@@ -34,6 +34,7 @@ public class PopupSkipController : PopupController
 
     private void ClosePopup()
     {
+        _closed = true;
         GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).
                                    FadeTo(0.0f, 0.2f).PerformAction(GameController.Instance.PopupWillClose, 0.1f).Destroy();
 
@@ -52,6 +53,8 @@ public class PopupSkipController : PopupController
 
     public void btnSkipPressed()
     {
+        if (_closed)
+            return;
         // Without enough gems the shop opens over this popup, which stays for when the shop closes.
         if (DataManager.Instance.IncreaseGemsCountBy(-_gemsCost, true))
         {

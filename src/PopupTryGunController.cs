@@ -45,6 +45,7 @@ public class PopupTryGunController : PopupController
 
     public override void btnClosePressed()
     {
+        _closed = true;
         GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).
                                    FadeTo(0.0f, 0.2f).PerformAction(GameController.Instance.PopupWillClose, 0.1f).Destroy();
 
@@ -54,6 +55,8 @@ public class PopupTryGunController : PopupController
 
     public void btnBuyPressed()
     {
+        if (_closed)
+            return;
         // Without enough gems the shop opens over this popup.
         if (DataManager.Instance.IncreaseGemsCountBy(-_gemsCost, true))
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -150,9 +151,11 @@ public class AdsTests : GameTest
     [Fact]
     public void CornerAdAfterALevelSitsInItsCornerSlidesInAndClosesAfterItsTime()
     {
+        // The device writes decimals with a comma; the settings write them with a dot.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Pic("corner.png", 200, 100);
-        RemoteAds("c_time=2", new[] { "corner|hmItemId=c;pic=corner.png;chance=1;action=url:https://ads.example/c" },
-            "am.Place_p_corner_game_over", "corner am.kAdsSettingsPlacePosition=3 am.kAdsSettingsPlaceAnimation=1 am.kAdsSettingsPlaceOffset=10,20");
+        RemoteAds("c_time=2.0", new[] { "corner|hmItemId=c;pic=corner.png;chance=1;action=url:https://ads.example/c" },
+            "am.Place_p_corner_game_over", "corner am.kAdsSettingsPlacePosition=3 am.kAdsSettingsPlaceAnimation=1 am.kAdsSettingsPlaceOffset=10.0,20.0");
         Launch("wait 3");
         PassLevel1();
         Assert.True(WaitFor("HMCorner"));
@@ -172,7 +175,8 @@ public class AdsTests : GameTest
     [Fact]
     public void ContinueAndFreeGemsPopupsPayOnlyWhenTheVideoFinishes()
     {
-        Remote("{\"dm.BonusBullets\": \"0 1 1 1\", \"dm.FreeGemsBaitAfter\": 0, \"dm.FreeGemsDelay\": 1}");
+        // Unity Ads with no placement IDs shows its default placement.
+        Remote("{\"dm.BonusBullets\": \"0 1 1 1\", \"dm.FreeGemsBaitAfter\": 0, \"dm.FreeGemsDelay\": 1, \"am.NetworkUnity\": \"video:1 tracking\"}");
         Launch("wait 3");
         RunOutOfAmmoAtLevel4();
         Run("click BtnFree", "wait 2");
@@ -226,16 +230,19 @@ public class AdsTests : GameTest
     [Fact]
     public void LevelsContinuesShopAndPurchasesAreTrackedWithTheirParameters()
     {
-        Remote("{\"am.NetworkUnity\": \"video:1:rewardedVideo tracking:2\"}");
+        // The multiplier is written with a dot, read on a device that writes decimals with a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Remote("{\"am.NetworkUnity\": \"video:1:rewardedVideo tracking:1.5\"}");
         Launch("wait 3");
         PassLevel1();
         RunOutOfAmmoAtLevel4();
         Run("click BtnClose", "wait 3", "click BtnShop", "wait 0.5");
         StoreCatalog.PayNextPurchase();
         Run("click BtnBuy0", "wait 1");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Assert.Equal("level_started(level_id=1) ammo_used_3(level_id=1) level_finished(level_id=1) level_started(level_id=4) "
             + "continue_rejected(level_id=4) ammo_used_10(level_id=4) level_failed(level_id=4) shop_opened() "
-            + "Transaction(productId=com.example.game.gems100,amount=1.98,currency=USD)", Events());
+            + "Transaction(productId=com.example.game.gems100,amount=1.485,currency=USD)", Events());
     }
 
     [Fact]

@@ -75,7 +75,7 @@ public class GameDataTests : GameTest
     public void SettingsLinksOpenRestoreAndLeaderboardAnswerAndBackCloses()
     {
         Launch("wait 3", "click BtnSettings", "wait 0.5", "click BtnTerms", "click BtnRateUs", "click BtnLeaderboard");
-        Assert.Contains("OpenURL: https://www.studio.example/tmp/privacy_and_terms/privacy.html", log);
+        Assert.Contains("OpenURL: https://www.studio.example/tmp/privacy_and_terms/terms.html", log);
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.game", log);
         // The stand-in player is never signed in: sign-in is asked and fails, so no board shows.
         Assert.DoesNotContain("Social: ShowLeaderboardUI", log);

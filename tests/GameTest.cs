@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -22,6 +23,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Console.SetOut(_log);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Remote(null);
         Quit();
         Host.SetDataPath(dataPath);

@@ -58,6 +58,10 @@ public class GameplayTests : GameTest
         AudioSource music = HMSingleton<MusicController>.Instance.GetComponent<AudioSource>();
         Assert.Equal("_mainMusic", music.clip.name);
         Assert.True(music.isPlaying);
+        // Destroyed while the app runs (as a scene load does a scene-placed one), it is made again.
+        UnityEngine.Object.Destroy(music.gameObject);
+        Run("wait 0.1");
+        Assert.NotNull(HMSingleton<MusicController>.Instance);
     }
 
     [Fact]

@@ -38,13 +38,14 @@ namespace ELBELIA
         private static bool applicationIsQuitting = false;
         /// <summary>
         /// When Unity quits, it destroys objects in a random order.
-        /// In principle, a Singleton is only destroyed when application quits.
         /// If any script calls Instance after it have been destroyed, 
         ///   it will create a buggy ghost object that will stay on the Editor scene
         ///   even after stopping playing the Application. Really bad!
         /// So, this was made to be sure we're not creating that buggy ghost object.
+        /// Unity sends OnApplicationQuit before those destroys; an instance destroyed otherwise,
+        ///   such as a scene-placed one on a scene load, leaves Instance to find or create another.
         /// </summary>
-        private void OnDestroy()
+        private void OnApplicationQuit()
         {
             applicationIsQuitting = true;
         }

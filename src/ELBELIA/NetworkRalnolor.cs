@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace ELBELIA {
@@ -303,12 +304,12 @@ namespace ELBELIA {
 				if( parameters.ContainsKey("am.kAdsSettingsPlaceOffset") ) {
 					string[] offsetArray = parameters["am.kAdsSettingsPlaceOffset"].Split(',');
 					if( offsetArray.Length > 1 ) {
-						offset.x = float.Parse(offsetArray[0]);
-						offset.y = float.Parse(offsetArray[1]);
+						offset.x = float.Parse(offsetArray[0], CultureInfo.InvariantCulture);
+						offset.y = float.Parse(offsetArray[1], CultureInfo.InvariantCulture);
 					}
 				}
 
-				float displayTime = (_hmSettings.ContainsKey("c_time") ? float.Parse(_hmSettings["c_time"]) : -1);
+				float displayTime = (_hmSettings.ContainsKey("c_time") ? float.Parse(_hmSettings["c_time"], CultureInfo.InvariantCulture) : -1);
 
 				imageController = HMImageController.ShowCorner(hmItemBasePath, cornerPosition, cornerAnimation, offset, displayTime);
 			}

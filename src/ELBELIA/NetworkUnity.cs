@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
@@ -57,10 +58,10 @@ namespace ELBELIA {
 			bool adAvailable = false;
 			switch( adType ) {
 			case "video":
-				// Tries each placement plus the default one (index -1), so up to Length+1 checks.
-				// The index stays on the ready placement for PlayAd to use.
+				// Tries each placement plus the default one (index -1, or 0 with no placements), so up
+				// to Length+1 checks. The index stays on the ready placement for PlayAd to use.
 				for( int i = 0; i <= _placements.Length; i ++ ) {
-					adAvailable = (placementIndex < 0 ? Advertisement.IsReady () : Advertisement.IsReady(_placements[placementIndex]));
+					adAvailable = (placementIndex < 0 || placementIndex >= _placements.Length ? Advertisement.IsReady () : Advertisement.IsReady(_placements[placementIndex]));
 					if( !adAvailable ) {
 						placementIndex++;
 						if( placementIndex >= _placements.Length ) {
@@ -90,7 +91,7 @@ namespace ELBELIA {
 					startedPlaceId = placeId;
 					ShowOptions showOptions = new ShowOptions ();
 					showOptions.resultCallback = OnVideoFinished;
-					if( placementIndex < 0 ) {
+					if( placementIndex < 0 || placementIndex >= _placements.Length ) {
 						Advertisement.Show (showOptions);
 					} else {
 						Advertisement.Show (_placements[placementIndex], showOptions);
@@ -132,7 +133,7 @@ namespace ELBELIA {
 
 		public override void InitTracking(string[] parameters) {
 			if (parameters != null && parameters.Length > 0) {
-				_revenueMultiplier = float.Parse(parameters[0]);
+				_revenueMultiplier = float.Parse(parameters[0], CultureInfo.InvariantCulture);
 			}
 			DebugLog ("Init Tracking, revenue multiplier: " + _revenueMultiplier);
 			Analytics.enabled = true;

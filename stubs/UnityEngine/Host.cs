@@ -72,8 +72,13 @@ namespace UnityEngine {
             Input._keysDown.Add(key);
         }
 
-        // Destroys every object, as quitting the player does.
+        // OnApplicationQuit to every running script, then destroys every object, as quitting the player does.
         public static void Quit() {
+            foreach (GameObject go in objects.ToArray()) {
+                foreach (Component c in go._components.ToArray()) {
+                    if (Runs(c)) Send(c, "OnApplicationQuit");
+                }
+            }
             foreach (GameObject go in objects.ToArray()) {
                 if (go.transform._parent == null) DestroyNow(go);
             }
