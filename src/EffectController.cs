@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EffectController : MonoBehaviour {
+
+	public void RemoveSelf()
+    {
+        Destroy(gameObject);
+    }
+}
