@@ -8,18 +8,11 @@ public class HMDeviceInfo : MonoBehaviour
     /// </summary>
     static AndroidJavaClass deviceInfo = new AndroidJavaClass("com.ralnolor.deviceinfo.HMDeviceInfo");
 
-    /// <summary>
-    /// The initial 1 is always replaced by the native value.
-    /// </summary>
     public static float screenScaleFactor
     {
         get
         {
-            float scaleFactor = 1f;
-
-            scaleFactor = deviceInfo.CallStatic<float>("screenScaleFactor");
-
-            return scaleFactor;
+            return deviceInfo.CallStatic<float>("screenScaleFactor");
         }
     }
 

@@ -7,8 +7,6 @@ public class HMNativeReviewRequest
     /// </summary>
     public static bool RequestReview()
     {
-        bool requested = false;
-
-        return requested;
+        return false;
     }
 }

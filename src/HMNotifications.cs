@@ -5,20 +5,16 @@ public class HMNotifications : MonoBehaviour
     /// <summary>
     /// Loaded statically, so the first use of the class needs the Android runtime.
     /// </summary>
-    static AndroidJavaClass deviceInfo = new AndroidJavaClass("com.ralnolor.notifications.HMNotifications");
+    static AndroidJavaClass notifications = new AndroidJavaClass("com.ralnolor.notifications.HMNotifications");
 
     public static bool ResetAppIconBadge()
     {
-        bool reseted = true;
-
         AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
 
         Debug.Log("ResetAppIconBadge activity: " + activity);
 
         // The current activity is passed because the native call needs a context.
-        reseted = deviceInfo.CallStatic<bool>("clearAppIconBadge", activity);
-
-        return reseted;
+        return notifications.CallStatic<bool>("clearAppIconBadge", activity);
     }
 }

@@ -6,8 +6,7 @@ public class HMSavesCatcher
 	/// Always returns null.
 	/// </summary>
 	public static string GetSaves() {
-		string res = null;
-		return res;
+		return null;
 	}
 
 	public static void ResetSaves() {

@@ -4,7 +4,6 @@ public class HMScreenSafeArea
 {
 	public static Rect GetScreenSafeRect () {
 		// Normalized full-screen rect: the whole screen is treated as safe.
-		var area = new Rect (0, 0, 1, 1);
-		return area;
+		return new Rect (0, 0, 1, 1);
 	}
 }
