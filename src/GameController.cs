@@ -638,15 +638,15 @@ public class GameController: MonoBehaviour {
         int levels = DataManager.Instance.playsCount;
         // The free bait appears only on the exact play count set remotely; the paid offer repeats
         // every FreeGemsDelay plays after level 2 when a rewarded ad is ready.
-        bool showFeeGemsBait = RSettings.GetInt("dm.FreeGemsBaitAfter") == levels;
+        bool showFreeGemsBait = RSettings.GetInt("dm.FreeGemsBaitAfter") == levels;
         int freeGemsApproximatelyAfter = RSettings.GetInt("dm.FreeGemsDelay");
         bool showFreeGemsStart = freeGemsApproximatelyAfter > 0 && !DataManager.Instance.subscriptionActive && DataManager.Instance.currentLevel > 2 && ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.IsRewardedAdAvailable("p_open_chest") && (levels % freeGemsApproximatelyAfter == 0);
-        if (showFeeGemsBait || showFreeGemsStart) {
+        if (showFreeGemsBait || showFreeGemsStart) {
             GameObject popup = ShowPopup(_popupFreeGemsPrefab);
             PopupFreeGemsController pfgc = popup.GetComponent<PopupFreeGemsController>();
             pfgc.rewardValue = RSettings.GetInt("dm.FreeGemsCount");
             pfgc.closeCallback = ProcessInterstitial;
-            pfgc.free = showFeeGemsBait;
+            pfgc.free = showFreeGemsBait;
         } else {
             ProcessInterstitial();
         }
@@ -1400,8 +1400,8 @@ public class GameController: MonoBehaviour {
     }
 
     public void AddParticlesEffect(GameObject prefab, Vector3 position, float rotation = 0f) {
-        Vector3 position1 = new Vector3(position.x, position.y, -3f);
-        GameObject newObject = Instantiate(prefab, position1, Quaternion.Euler(0f, 0f, rotation), _particlesContaner);
+        Vector3 effectPosition = new Vector3(position.x, position.y, -3f);
+        Instantiate(prefab, effectPosition, Quaternion.Euler(0f, 0f, rotation), _particlesContaner);
     }
 
     public void AddParticlesEffect(GameObject effect) {
