@@ -117,7 +117,7 @@ public class PopupSettingsController : PopupController
     }
     public void btnTermsPressed()
     {
-        Application.OpenURL(RSettings.GetString("LinkTerms"));
+        Application.OpenURL(RSettings.GetString(RSettings.LinkTerms));
     }
 
     /// <summary>

@@ -130,7 +130,7 @@ namespace ELBELIA
         #region position
 
         //animate transform to target position
-        public Animation2DThread MoveTo(Vector2 targetPosition, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread MoveTo(Vector2 targetPosition, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { targetPosition.x, targetPosition.y };
             var a = Animation2D.AnimationTo(t_position, target, animationTime, easing);
@@ -138,7 +138,7 @@ namespace ELBELIA
             return this;
         }
 
-        public Animation2DThread MoveBy(Vector2 deltaPosition, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread MoveBy(Vector2 deltaPosition, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             // A Delta step adds its delta again on every repeat cycle, so a cycled MoveBy keeps
             // drifting, while MoveTo returns to the same point.
@@ -153,7 +153,7 @@ namespace ELBELIA
         #region scale
 
         //animate transform to target scale
-        public Animation2DThread ScaleTo(float targetScale, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread ScaleTo(float targetScale, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { targetScale, targetScale };
             var a = Animation2D.AnimationTo(t_scale, target, animationTime, easing);
@@ -161,7 +161,7 @@ namespace ELBELIA
             return this;
         }
 
-        public Animation2DThread ScaleTo(Vector2 targetScale, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread ScaleTo(Vector2 targetScale, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { targetScale.x, targetScale.y };
             var a = Animation2D.AnimationTo(t_scale, target, animationTime, easing);
@@ -169,7 +169,7 @@ namespace ELBELIA
             return this;
         }
 
-        public Animation2DThread ScaleBy(float deltaScale, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread ScaleBy(float deltaScale, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { deltaScale, deltaScale };
             var a = Animation2D.AnimationBy(t_scale, target, animationTime, easing);
@@ -177,7 +177,7 @@ namespace ELBELIA
             return this;
         }
 
-        public Animation2DThread ScaleBy(Vector2 deltaScale, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread ScaleBy(Vector2 deltaScale, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { deltaScale.x, deltaScale.y };
             var a = Animation2D.AnimationBy(t_scale, target, animationTime, easing);
@@ -190,7 +190,7 @@ namespace ELBELIA
         #region size
 
         //animate transform to target size
-        public Animation2DThread ResizeTo(Vector2 targetSize, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread ResizeTo(Vector2 targetSize, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { targetSize.x, targetSize.y };
             var a = Animation2D.AnimationTo(t_size, target, animationTime, easing);
@@ -198,7 +198,7 @@ namespace ELBELIA
             return this;
         }
 
-        public Animation2DThread ResizeBy(Vector2 deltaSize, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread ResizeBy(Vector2 deltaSize, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[2] { deltaSize.x, deltaSize.y };
             var a = Animation2D.AnimationBy(t_size, target, animationTime, easing);
@@ -211,7 +211,7 @@ namespace ELBELIA
         #region color
 
         //animate transform to target alpha
-        public Animation2DThread FadeTo(float alpha, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread FadeTo(float alpha, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             // RGB is captured now, when the step is chained, not when it plays, so any RGB change
             // from an earlier color step in this chain is replaced by these captured values.
@@ -222,7 +222,7 @@ namespace ELBELIA
         }
 
         //animate transform to target color
-        public Animation2DThread FadeTo(Color targetColor, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread FadeTo(Color targetColor, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[4] { targetColor.r, targetColor.g, targetColor.b, targetColor.a };
             var a = Animation2D.AnimationTo(t_color, target, animationTime, easing);
@@ -235,7 +235,7 @@ namespace ELBELIA
         #region rotation
 
         //animate transform to target rotation
-        public Animation2DThread RotateTo(float targetRotation, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread RotateTo(float targetRotation, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[1] { targetRotation };
             var a = Animation2D.AnimationTo(t_rotation, target, animationTime, easing);
@@ -243,7 +243,7 @@ namespace ELBELIA
             return this;
         }
 
-        public Animation2DThread RotateBy(float deltaRotation, float animationTime = 0.2f, Easing easing = default(Easing))
+        public Animation2DThread RotateBy(float deltaRotation, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = default(Easing))
         {
             var target = new float[1] { deltaRotation };
             var a = Animation2D.AnimationBy(t_rotation, target, animationTime, easing);
