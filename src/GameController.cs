@@ -245,21 +245,21 @@ public class GameController: MonoBehaviour {
         #region Init playing sounds groups to prevent clipping
             // Each clip is played once at zero volume so its sound group already exists before
             // real playback.
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(buttonPressEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampBreakEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bulletBounceScreenEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bulletBounceMetalEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(pickupGemEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampsSwitchOnEffect_0, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampsSwitchOnEffect_1, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampBlinkEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampSwitchOffEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(ballChoiceEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(shurikenChoiceEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bombExplosionEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bombChoiceEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(pistolsChoiceEffect, 0, 1);
-            ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(pistolsShotEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(buttonPressEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(lampBreakEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(bulletBounceScreenEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(bulletBounceMetalEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(pickupGemEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(lampsSwitchOnEffect_0, 0, 1);
+            SoundController.Instance.PlayAudioClip(lampsSwitchOnEffect_1, 0, 1);
+            SoundController.Instance.PlayAudioClip(lampBlinkEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(lampSwitchOffEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(ballChoiceEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(shurikenChoiceEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(bombExplosionEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(bombChoiceEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(pistolsChoiceEffect, 0, 1);
+            SoundController.Instance.PlayAudioClip(pistolsShotEffect, 0, 1);
         #endregion
         int showSubAfter = RSettings.GetInt("dm.SubscriptionDelay");
         // The subscription offer is shown every showSubAfter-th run; a value of 0 or less turns it
@@ -271,8 +271,8 @@ public class GameController: MonoBehaviour {
             _gameState = GameState.Logo;
             SwitchGameState();
         }
-        ELBELIA.HMSingleton<MusicController>.Instance.musicVolume = 0.8f;
-        ELBELIA.HMSingleton<MusicController>.Instance.FadeAudioClipIn(_mainMusic, 1);
+        MusicController.Instance.musicVolume = 0.8f;
+        MusicController.Instance.FadeAudioClipIn(_mainMusic, 1);
     }
 
     private void OnEnable()
@@ -505,7 +505,7 @@ public class GameController: MonoBehaviour {
 
     public void SetGameState(GameState state, float delay = 0)
     {
-        ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.CancelAllAds();
+        ELBELIA.AdsManager.Instance.CancelAllAds();
         _gameState = state;
         _helpHandDisabled = true;
         _animateHelpHandTimer = -1;
@@ -533,13 +533,13 @@ public class GameController: MonoBehaviour {
         }
         if (_gameState == GameState.Pass || _gameState == GameState.Lose) {
             // The ammo count is part of the event name, giving one event per count.
-            ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.TrackEvent(AnalyticsKeys.ammo_used + _ammoUsed.ToString(), AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
+            ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.ammo_used + _ammoUsed.ToString(), AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
         }
     }
 
     void SwitchMusic()
     {
-        ELBELIA.HMSingleton<MusicController>.Instance.CrossFadeAudioClip(_gameState == GameState.Game ? _gameMusic : _mainMusic, 0.3f, 1f);
+        MusicController.Instance.CrossFadeAudioClip(_gameState == GameState.Game ? _gameMusic : _mainMusic, 0.3f, 1f);
     }
 
     public void SwitchGameState()
@@ -640,7 +640,7 @@ public class GameController: MonoBehaviour {
         // every FreeGemsDelay plays after level 2 when a rewarded ad is ready.
         bool showFreeGemsBait = RSettings.GetInt("dm.FreeGemsBaitAfter") == levels;
         int freeGemsApproximatelyAfter = RSettings.GetInt("dm.FreeGemsDelay");
-        bool showFreeGemsStart = freeGemsApproximatelyAfter > 0 && !DataManager.Instance.subscriptionActive && DataManager.Instance.currentLevel > 2 && ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.IsRewardedAdAvailable("p_open_chest") && (levels % freeGemsApproximatelyAfter == 0);
+        bool showFreeGemsStart = freeGemsApproximatelyAfter > 0 && !DataManager.Instance.subscriptionActive && DataManager.Instance.currentLevel > 2 && ELBELIA.AdsManager.Instance.IsRewardedAdAvailable("p_open_chest") && (levels % freeGemsApproximatelyAfter == 0);
         if (showFreeGemsBait || showFreeGemsStart) {
             GameObject popup = ShowPopup(_popupFreeGemsPrefab);
             PopupFreeGemsController pfgc = popup.GetComponent<PopupFreeGemsController>();
@@ -655,9 +655,9 @@ public class GameController: MonoBehaviour {
     void ProcessInterstitial() {
         // The alert placement is tried first, even when popup ads are disabled; the banner and
         // corner ad are used only when neither full-screen ad starts.
-        if(!ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.StartAdAtPlace("p_alert") && !DataManager.Instance.popupAdsDisabled && !ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.StartAdAtPlace("p_game_over")) {
-            ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.ShowBanner();
-            ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.StartAdAtPlace("p_corner_game_over");
+        if(!ELBELIA.AdsManager.Instance.StartAdAtPlace("p_alert") && !DataManager.Instance.popupAdsDisabled && !ELBELIA.AdsManager.Instance.StartAdAtPlace("p_game_over")) {
+            ELBELIA.AdsManager.Instance.ShowBanner();
+            ELBELIA.AdsManager.Instance.StartAdAtPlace("p_corner_game_over");
         }
     }
 
@@ -747,7 +747,7 @@ public class GameController: MonoBehaviour {
         DataManager.Instance.playsCount++;
         // activeLevel is the one-based number sent to analytics.
         DataManager.Instance.activeLevel = DataManager.Instance.currentLevel + 1;
-        ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.TrackEvent(AnalyticsKeys.level_started, AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
+        ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.level_started, AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
     
         return level;
     }
@@ -803,7 +803,7 @@ public class GameController: MonoBehaviour {
             _gooDisabled = false;
             DataManager.Instance.triesBeforeSkip = 0;
             SetGameState(GameState.Pass, 1f);
-            ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.TrackEvent(AnalyticsKeys.level_finished, AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
+            ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.level_finished, AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
         }
     }
     public void SkipLevel() {
@@ -829,7 +829,7 @@ public class GameController: MonoBehaviour {
                     ShowPopupSkip();
                 else { 
                     SetGameState(GameState.Lose, 0.5f);
-                    ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.TrackEvent(AnalyticsKeys.level_failed, AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
+                    ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.level_failed, AnalyticsKeys.Parameters(AnalyticsKeys.parameter_key_level_id, DataManager.Instance.activeLevel.ToString()), ELBELIA.AnalyticsNetwork.ForAnalytics);
                 }
             }
             else
@@ -1170,7 +1170,7 @@ public class GameController: MonoBehaviour {
     /// one is hidden and restored on close.
     /// </summary>
     private GameObject ShowPopup(GameObject popupPrefab, RectTransform parent = null) {
-        ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.CancelAllAds();
+        ELBELIA.AdsManager.Instance.CancelAllAds();
         if(popupVisible) {
             if(_popupSaved != null) {
                 Destroy(_popupSaved);
@@ -1244,7 +1244,7 @@ public class GameController: MonoBehaviour {
     public void ShowPopupShop()
     {
         ShowPopup(_popupShopPrefab);
-        ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.TrackEvent(AnalyticsKeys.shop_opened, null, ELBELIA.AnalyticsNetwork.ForAnalytics);
+        ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.shop_opened, null, ELBELIA.AnalyticsNetwork.ForAnalytics);
     }
 
     public void ShowSubscription(bool oneButton = false) {
@@ -1314,72 +1314,72 @@ public class GameController: MonoBehaviour {
     public void PlayGameEffect(GameEffect effect) {
         switch(effect) {
             case GameEffect.ButtonPress:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(buttonPressEffect);
+                SoundController.Instance.PlayAudioClip(buttonPressEffect);
                 break;
             case GameEffect.PassLevel:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(passLevelEffect);
+                SoundController.Instance.PlayAudioClip(passLevelEffect);
                 break;
             case GameEffect.LoseLevel:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(loseLevelEffect);
+                SoundController.Instance.PlayAudioClip(loseLevelEffect);
                 break;
             case GameEffect.PopupOn:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(popupEffect, 1f, 2f);
+                SoundController.Instance.PlayAudioClip(popupEffect, 1f, 2f);
                 break;
             case GameEffect.PopupOff:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(popupEffect, 0.5f, 1.5f);
+                SoundController.Instance.PlayAudioClip(popupEffect, 0.5f, 1.5f);
                 break;
             case GameEffect.GemAdded:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(gemAddedEffect, 1f, 1.5f);
+                SoundController.Instance.PlayAudioClip(gemAddedEffect, 1f, 1.5f);
                 break;
             case GameEffect.LampBreak:
                 // Lamp breaks play at most once per 0.05 s so many breaking at once don't stack.
                 if (lampBreakEffectCooldown <= 0) {
                     lampBreakEffectCooldown = 0.05f;
-                    ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampBreakEffect, Random.Range(0.8f, 1f), Random.Range(0.8f, 1.2f));
+                    SoundController.Instance.PlayAudioClip(lampBreakEffect, Random.Range(0.8f, 1f), Random.Range(0.8f, 1.2f));
                 }
                 break;
             case GameEffect.BulletBounceScreen:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bulletBounceScreenEffect, 0.4f, Random.Range(0.9f, 1.1f));
+                SoundController.Instance.PlayAudioClip(bulletBounceScreenEffect, 0.4f, Random.Range(0.9f, 1.1f));
                 break;
             case GameEffect.BulletBounceMetal:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bulletBounceMetalEffect, 0.4f, Random.Range(0.9f, 1.1f));
+                SoundController.Instance.PlayAudioClip(bulletBounceMetalEffect, 0.4f, Random.Range(0.9f, 1.1f));
                 break;
             case GameEffect.PickupGem:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(pickupGemEffect);
+                SoundController.Instance.PlayAudioClip(pickupGemEffect);
                 break;
             case GameEffect.LampsSwitchOn:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampsSwitchOnEffect_0);
+                SoundController.Instance.PlayAudioClip(lampsSwitchOnEffect_0);
                 GetComponent<ELBELIA.Animator2D>().StopAllAnimations().StartAnimation().PerformAction(PlayLampsOnSecondPart, 0.3f);
                 break;
             case GameEffect.LampBlink:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampBlinkEffect, 0.2f, Random.Range(0.8f, 1.2f));
+                SoundController.Instance.PlayAudioClip(lampBlinkEffect, 0.2f, Random.Range(0.8f, 1.2f));
                 break;
             case GameEffect.LampSwitchOff:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampSwitchOffEffect, 1.5f);
+                SoundController.Instance.PlayAudioClip(lampSwitchOffEffect, 1.5f);
                 break;
             case GameEffect.BallChoice:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(ballChoiceEffect);
+                SoundController.Instance.PlayAudioClip(ballChoiceEffect);
                 break;
             case GameEffect.ShurikenChoice:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(shurikenChoiceEffect);
+                SoundController.Instance.PlayAudioClip(shurikenChoiceEffect);
                 break;
             case GameEffect.BombExplosion:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bombExplosionEffect);
+                SoundController.Instance.PlayAudioClip(bombExplosionEffect);
                 break;
             case GameEffect.BombChoice:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(bombChoiceEffect);
+                SoundController.Instance.PlayAudioClip(bombChoiceEffect);
                 break;
             case GameEffect.PistolsChoice:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(pistolsChoiceEffect, 0.8f);
+                SoundController.Instance.PlayAudioClip(pistolsChoiceEffect, 0.8f);
                 break;
             case GameEffect.PistolsShot:
-                ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(pistolsShotEffect, 0.7f);
+                SoundController.Instance.PlayAudioClip(pistolsShotEffect, 0.7f);
                 break;
         }
     }
 
     void PlayLampsOnSecondPart() {
-        ELBELIA.HMSingleton<SoundController>.Instance.PlayAudioClip(lampsSwitchOnEffect_1, 0.7f);
+        SoundController.Instance.PlayAudioClip(lampsSwitchOnEffect_1, 0.7f);
     }
 
     public void AddLampBreakeEffect(Transform lTransform, PolygonCollider2D collider = null) {
